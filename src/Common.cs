@@ -177,10 +177,10 @@ namespace YAUTT
         /// <returns>An absolute path.</returns>
         public static string GetFullPath(string fileName)
         {
-            // CodeBase is a file URI; Uri.LocalPath turns the combined path back into a normal
-            // file system path.
-            string sBasePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            string mURL = new Uri(Path.Combine(sBasePath, fileName)).LocalPath;
+            // CodeBase is a file URI; Uri.LocalPath turns it into a normal file system path before
+            // the file name is combined with its folder.
+            string sBasePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+            string mURL = Path.Combine(sBasePath, fileName);
             return mURL;
         }
     }
