@@ -73,7 +73,7 @@ class TestForm : GameForm
         OnKeyUp(new KeyEventArgs(eKey));
     }
 
-    public void Click()
+    public void PressMouse()
     {
         OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
     }
@@ -337,14 +337,14 @@ public class GameTests
     {
         using (TestForm oGame = TestForm.Start())
         {
-            oGame.Click();
+            oGame.PressMouse();
             oGame.Frame();
             float fDepth = oGame.Depth;
             oGame.Frame();
             Assert.Equal(fDepth, oGame.Depth);
             Assert.True(oGame.Shows(new Rectangle(oGame.Width / 2 - 40, 10, 80, 50)));
 
-            oGame.Click();
+            oGame.PressMouse();
             oGame.Frame();
             Assert.True(oGame.Depth > fDepth);
             Assert.False(oGame.Shows(new Rectangle(oGame.Width / 2 - 40, 10, 80, 50)));
