@@ -205,6 +205,15 @@ namespace YAUTT
 
                                 DrawTargetsAndTraps();
 
+                                // Explosions hold level depths, so they take the tube's transform.
+                                if (Explosion.Explosions.Count > 0)
+                                {
+                                    Common.Device.RenderState.Ambient = Colors.TargetHit;
+                                    Common.Device.Transform.World = Matrix.Translation(0, 0, Depth);
+                                    Common.Device.VertexFormat = CustomVertex.PositionOnly.Format;
+                                    Common.Device.DrawUserPrimitives(PrimitiveType.LineList, Explosion.Explosions.Count * 18, Explosion.GetLines());
+                                }
+
                                 Common.Device.RenderState.Ambient = Colors.Player;
 
                                 // The player sits at z 3.89, just before the camera at z 5, which
@@ -291,6 +300,7 @@ namespace YAUTT
                             if (oTarget.Collides(-(BulletDepth - 4.0f)))
                             {
                                 BulletAlive = false;
+                                Explosion.AddExplosion(oTarget);
                                 if (oTarget.IsTrap)
                                     Common.Score += 10;
                             }
@@ -472,6 +482,7 @@ namespace YAUTT
         public void LoadTargets()
         {
             Targets.Clear();
+            Explosion.Explosions.Clear();
             if (Common.Level == 0)
             {
                 int iCurrentTunnelX = -50;

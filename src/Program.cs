@@ -23,6 +23,7 @@ namespace YAUTT
 
             Keyboard.Initialize();
             Colors.Initialize();
+            Explosion.Initialize();
 
             // Cancelling the resolution dialog ends the program without creating a device.
             if (new Resolution().ShowDialog() == DialogResult.OK)

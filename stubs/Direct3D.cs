@@ -16,6 +16,8 @@ namespace Microsoft.DirectX.Direct3D
     public enum CreateFlags { SoftwareVertexProcessing }
     public enum Cull { Clockwise }
     public enum FillMode { WireFrame }
+    public enum PrimitiveType { LineList }
+    public enum VertexFormats { Position }
 
     [Flags]
     public enum ClearFlags { Target = 1, ZBuffer = 2 }
@@ -64,6 +66,7 @@ namespace Microsoft.DirectX.Direct3D
         public RenderStateManager RenderState = new RenderStateManager();
         public Transforms Transform = new Transforms();
         public Material Material;
+        public VertexFormats VertexFormat;
         internal Bitmap BackBuffer;
         private Control _oWindow;
         private Stopwatch _oRefresh = Stopwatch.StartNew();
@@ -84,6 +87,13 @@ namespace Microsoft.DirectX.Direct3D
             {
                 oGraphics.Clear(oColor);
             }
+        }
+
+        /// <summary>
+        /// Like the meshes, the primitives are not drawn.
+        /// </summary>
+        public void DrawUserPrimitives(PrimitiveType eType, int iCount, object oVertices)
+        {
         }
 
         public void EndScene()
@@ -187,6 +197,7 @@ namespace Microsoft.DirectX.Direct3D
     {
         public struct PositionOnly
         {
+            public const VertexFormats Format = VertexFormats.Position;
             public float X;
             public float Y;
             public float Z;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 using YAUTT;
 
@@ -31,6 +32,7 @@ class TestForm : GameForm
         Keyboard.Left = Keyboard.Right = Keyboard.Fire = Keyboard.Esc = false;
         Keyboard.Initialize();
         Colors.Initialize();
+        Explosion.Initialize();
         TestForm oForm = new TestForm();
         oForm.InitializeComponent();
         Common.InitializeDevice(oForm);
@@ -280,6 +282,35 @@ public class GameTests
             oGame.Press(Keys.Space);
             oGame.Frame();
             Assert.Equal(iScore - 1, Common.Score);
+        }
+    }
+
+    [Fact]
+    public void Explosions_ShotTargetLeavesCubeAtItsPlaceUntilNextLevelLoads()
+    {
+        using (TestForm oGame = TestForm.Start())
+        {
+            Target oRing = oGame.Targets[0];
+            oGame.Angle = 0.5f;
+            oGame.Depth = 40;
+            oGame.Press(Keys.Space);
+            oGame.Frame();
+            oGame.Release(Keys.Space);
+            oGame.FramesWhile(() => !oRing.Collected);
+            Assert.Single(Explosion.Explosions);
+            CustomVertex.PositionOnly[] aLines = Explosion.GetLines();
+            Assert.Equal(36, aLines.Length);
+            foreach (CustomVertex.PositionOnly oVertex in aLines)
+            {
+                Assert.Equal(0.1, Math.Abs(oVertex.X - oRing.X), 4);
+                Assert.Equal(0.1, Math.Abs(oVertex.Y - oRing.Y), 4);
+                Assert.Equal(0.1, Math.Abs(oVertex.Z - oRing.Z), 4);
+            }
+
+            Common.TargetsLeft = 0;
+            oGame.Depth = Common.LevelLengthHalf + 4;
+            oGame.FramesWhile(() => !GameForm.LevelLoaded || !GameForm.AllowMovingToNextLevel || Common.Level == 1);
+            Assert.Empty(Explosion.Explosions);
         }
     }
 
