@@ -159,12 +159,14 @@ namespace YAUTT
             Device.Material = mat;
 
             // A missing or unreadable score file, or text that is not a short integer, leaves
-            // HighScore at 0.
+            // HighScore at 0. The file is closed before the text is converted, so bad text does not
+            // keep it open against the write on close.
             try
             {
                 TextReader tr = new StreamReader(GetFullPath("data"));
-                HighScore = Convert.ToInt16(tr.ReadLine());
+                string sLine = tr.ReadLine();
                 tr.Close();
+                HighScore = Convert.ToInt16(sLine);
             }
             catch
             {

@@ -497,7 +497,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void HighScore_MissingOrBadDataLeavesZero()
+    public void HighScore_MissingOrBadDataLeavesZeroAndTheFileFreeForTheWrite()
     {
         string sData = Common.GetFullPath("data");
         foreach (string sText in new string[] { null, "lots\n" })
@@ -506,13 +506,12 @@ public class RuleTests
             if (sText != null)
                 File.WriteAllText(sData, sText);
             Common.HighScore = 0;
-            using (Form oForm = new Form())
-            {
-                Common.InitializeDevice(oForm);
-                Common.Device.Dispose();
-                Common.Device = null;
-            }
+            GameForm oForm = new GameForm();
+            Common.InitializeDevice(oForm);
             Assert.Equal(0, Common.HighScore);
+            Common.HighScore = 3;
+            oForm.PerformClose();
+            Assert.Equal("3", File.ReadAllText(sData).Trim());
         }
     }
 }
