@@ -115,8 +115,9 @@ namespace YAUTT
                 }
 
             // Each shot costs one point. The bullet starts 4 units ahead of the current depth,
-            // which lines it up with the Collides window.
-            if (Keyboard.Fire && !BulletAlive)
+            // which lines it up with the Collides window. No shot goes while a level loads, as the
+            // fly-through neither moves nor draws a bullet.
+            if (Keyboard.Fire && !BulletAlive && LevelLoaded && AllowMovingToNextLevel)
             {
                 Common.Score--;
                 BulletAlive = true;

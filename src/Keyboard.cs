@@ -85,8 +85,8 @@ namespace YAUTT
             { Fire = false; return; }
             if (e.KeyCode == Keys.Escape)
             { Esc = false; return; }
-            // Keys.Alt is a modifier flag, not a key code, so this check never matches a KeyCode.
-            if (e.KeyCode == Keys.Alt)
+            // The Alt key's code is Menu; Keys.Alt is only its modifier flag.
+            if (e.KeyCode == Keys.Menu)
             { Alt = false; return; }
             if (e.KeyCode == Keys.W)
             { W = false; return; }
@@ -123,8 +123,8 @@ namespace YAUTT
             { Fire = true; return; }
             if (e.KeyCode == Keys.Escape)
             { Esc = true; return; }
-            // Keys.Alt never equals a KeyCode, so Alt stays false and only Esc closes the game.
-            if (e.KeyCode == Keys.Alt)
+            // Alt, like Esc, closes the game.
+            if (e.KeyCode == Keys.Menu)
             { Alt = true; return; }
             if (e.KeyCode == Keys.W)
             { W = true; return; }
