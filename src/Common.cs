@@ -133,7 +133,7 @@ namespace YAUTT
 
             // The music must be loaded before the device is created, because Program starts
             // playing it right after setup.
-            BackgroundMusic = new SoundPlayer(GetFullPath(@"Sounds\\loop.wav"));
+            BackgroundMusic = new SoundPlayer(GetFullPath(@"Sounds\loop.wav"));
             BackgroundMusic.Load();
             // Busy-waits until the whole wave file is in memory, so PlayLooping later starts
             // without a delay.
@@ -182,8 +182,7 @@ namespace YAUTT
             // CodeBase is a file URI; Uri.LocalPath turns it into a normal file system path before
             // the file name is combined with its folder.
             string sBasePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
-            string mURL = Path.Combine(sBasePath, fileName);
-            return mURL;
+            return Path.Combine(sBasePath, fileName);
         }
     }
 }
