@@ -235,11 +235,11 @@ namespace YAUTT
             else
             {
                 // A font is created and disposed on every paused frame rather than kept.
-                System.Drawing.Font BadaBoom = new System.Drawing.Font("Tahoma", 36f, FontStyle.Regular);
-                Microsoft.DirectX.Direct3D.Font text = new Microsoft.DirectX.Direct3D.Font(Common.Device, BadaBoom);
-                text.DrawText(null, "Pause", new Rectangle(0, 10, Width, Height), DrawTextFormat.Center, Colors.ScoreText);
-                text.Dispose();
-                BadaBoom.Dispose();
+                System.Drawing.Font oPauseFont = new System.Drawing.Font("Tahoma", 36f, FontStyle.Regular);
+                Microsoft.DirectX.Direct3D.Font oPauseText = new Microsoft.DirectX.Direct3D.Font(Common.Device, oPauseFont);
+                oPauseText.DrawText(null, "Pause", new Rectangle(0, 10, Width, Height), DrawTextFormat.Center, Colors.ScoreText);
+                oPauseText.Dispose();
+                oPauseFont.Dispose();
             }
 
             Common.Device.EndScene();
@@ -474,7 +474,7 @@ namespace YAUTT
         {
             Common.Device.Transform.View = Matrix.LookAtLH(new Vector3(0f, 0.0f, 5f), new Vector3(0f, 0f, 0f), new Vector3(0.0f, 1.0f, 0.0f));
             // A far plane of 20 hides targets more than about 15 units ahead.
-            Common.Device.Transform.Projection = Matrix.PerspectiveFovLH((float)Math.PI / 4, ((float)Width) / ((float)Height), 0.1f, 20f);
+            Common.Device.Transform.Projection = Matrix.PerspectiveFovLH(Common.PI / 4, (float)Width / Height, 0.1f, 20f);
         }
         /// <summary>
         /// Fills Targets for the current level and resets TargetsLeft. Level 0 gets nine rings, 8
@@ -486,10 +486,10 @@ namespace YAUTT
             Explosion.Explosions.Clear();
             if (Common.Level == 0)
             {
-                int iCurrentTunnelX = -50;
+                int iCurrentTunnelZ = -50;
                 for (int i = 1; i < 10; i++)
                 {
-                    Targets.Add(new Target((Common.CollisionAngle * i), iCurrentTunnelX = iCurrentTunnelX + 8));
+                    Targets.Add(new Target((Common.CollisionAngle * i), iCurrentTunnelZ = iCurrentTunnelZ + 8));
                 }
                 Common.TargetsLeft = Convert.ToByte(Targets.Count);
             }
