@@ -49,7 +49,7 @@ namespace YAUTT
                 KeyRight = Keys.Right;
             }
             else
-                if (Common.Rotation == (float)Math.PI / 2)
+                if (Common.Rotation == Common.PI / 2)
                 {
                     KeyUp = Keys.Left;
                     KeyDown = Keys.Right;
