@@ -131,7 +131,7 @@ class TestForm : GameForm
 }
 
 /// <summary>
-/// One test a job, played through the real game form.
+/// One test for each thing a player does, played through the real game form.
 /// </summary>
 public class GameTests
 {
@@ -417,7 +417,7 @@ public class GameTests
 }
 
 /// <summary>
-/// The rules that the jobs rest on.
+/// The rules that play rests on.
 /// </summary>
 public class RuleTests
 {
